@@ -1,0 +1,14 @@
+using AudienceNetwork;
+
+namespace AudienceNetwork
+{
+    /// <summary>
+    /// Ad sizes, each named by its height.
+    /// </summary>
+    public enum AdSize
+    {
+        BANNER_HEIGHT_50,
+        BANNER_HEIGHT_90,
+        RECTANGLE_HEIGHT_250
+    }
+}

@@ -1,0 +1,36 @@
+using UnityEngine;
+
+public class Fps : MonoBehaviour
+{
+    float deltaTime = 0.0f;
+    public Color c;
+    private void Awake()
+    {
+        Application.targetFrameRate = 300;
+    }
+
+    void Start()
+    {
+    }
+
+    void Update()
+    {
+        deltaTime += (Time.deltaTime - deltaTime) * 0.1f;
+    }
+
+    void OnGUI()
+    {
+        int w = Screen.width, h = Screen.height;
+
+        GUIStyle style = new GUIStyle();
+
+        Rect rect = new Rect(0, 0, w, h * 2 / 100);
+        style.alignment = TextAnchor.UpperLeft;
+        style.fontSize = h * 2 / 100;
+        style.normal.textColor = c;
+        float msec = deltaTime * 1000.0f;
+        float fps = 1f / deltaTime;
+        string text = string.Format("{0:0.0} ms ({1:0.} fps)", msec, fps);
+        GUI.Label(rect, text, style);
+    }
+}
