@@ -360,6 +360,7 @@ public class AdsManager : MonoBehaviour
 
     public void buttonRewardCLick()
     {
+        ShowReward();
     }
 
     /// <summary>

@@ -41,6 +41,7 @@ public class PlayerMovement : MonoBehaviour
 
     private void OnEnable()
     {
+        HedgehogTeam.EasyTouch.EasyTouch.On_Drag += On_Drag;
     }
 
     public void On_Drag(HedgehogTeam.EasyTouch.Gesture gesture)
@@ -52,6 +53,7 @@ public class PlayerMovement : MonoBehaviour
 
     private void OnDestroy()
     {
+        HedgehogTeam.EasyTouch.EasyTouch.On_Drag -= On_Drag;
     }
 
     private void Start()
