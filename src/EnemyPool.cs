@@ -47,6 +47,7 @@ public class EnemyPool : MonoBehaviour
         listUsed.Remove(enemy);
         listEnemy.Add(enemy);
         enemy.SetActive(false);
+        enemy.transform.localScale = new Vector3(1, 1, 1);
         enemy.transform.localPosition = originPos;
         enemy.GetComponent<Rigidbody>().isKinematic = true;
         enemy.transform.SetParent(transform);

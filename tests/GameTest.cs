@@ -4,6 +4,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using Firebase.RemoteConfig;
 using GoogleMobileAds.Api;
 using HedgehogTeam.EasyTouch;
@@ -16,6 +17,7 @@ public abstract class GameTest : IDisposable
 {
     protected readonly string dataPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid());
     readonly StringWriter log = new StringWriter();
+    readonly TextWriter output;
     readonly TextWriter console = Console.Out;
 
     protected GameTest(string remoteConfig = "host/remote-config.json", string installed = "", int seed = 1)
@@ -27,7 +29,8 @@ public abstract class GameTest : IDisposable
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
         Environment.SetEnvironmentVariable("GAME_REMOTE_CONFIG", remoteConfig == null ? null : Path.Combine(root, remoteConfig));
         Environment.SetEnvironmentVariable("GAME_INSTALLED_PACKAGES", installed);
-        Console.SetOut(TextWriter.Synchronized(log));
+        output = TextWriter.Synchronized(log);
+        Console.SetOut(output);
         Reset();
         UnityEngine.Random.InitState(seed);
     }
@@ -52,7 +55,18 @@ public abstract class GameTest : IDisposable
 
     protected string Log
     {
-        get { return log.ToString(); }
+        get
+        {
+            lock (output)
+                return log.ToString();
+        }
+    }
+
+    // Gives a remote-config reply, handled on a worker thread, real time to land (up to 10 s).
+    protected void Await(string line, int from = 0)
+    {
+        for (int ms = 0; ms < 10000 && Log.IndexOf(line, from, StringComparison.Ordinal) < 0; ms += 5)
+            Thread.Sleep(5);
     }
 
     protected void Run(params string[] lines)
@@ -91,9 +105,9 @@ public abstract class GameTest : IDisposable
         get { return Scene.Player; }
     }
 
-    // Starts a game and waits until the enemies move.
+    // Presses Play on the demo and waits until the enemies move.
     protected void Play()
     {
-        Run("send SceneController Play", "wait 1.1");
+        Run("wait 0.1", "send SceneController Play", "wait 1.1");
     }
 }

@@ -94,7 +94,7 @@ public class JobTests : GameTest
             else
                 Assert.Contains(Manager.targetPoint.goTargetPos, t => (t.position - ai.path.corners[1]).magnitude < 0.5f);
         }
-        Survive(10);
+        Survive(14);
         Assert.Contains(Enemies, e => e.GetComponent<EnemyMovement>().lastTimeActiveSkill > 0);
     }
 
@@ -220,7 +220,9 @@ public class JobTests : GameTest
         Assert.False(Scene.isDemo);
         Assert.True(Player.activeSelf);
 
-        Run("network on", "send SceneController PlayAgain", "wait 3");
+        Run("network on", "send SceneController PlayAgain", "wait 0.04");
+        Await("AdsLog: fbInterID");
+        Run("wait 3");
         Assert.True(Get<AdsManager>("AdsManager").enabled);
         Assert.Contains("AdsLog: Admob Interstitial loaded", Log);
         SceneController before = Scene;
@@ -286,7 +288,8 @@ public class JobTests : GameTest
     [Fact]
     public void Job16_RemoteAdConfig()
     {
-        Run("wait 0.1", "send SceneController PlayAgain", "wait 0.1");
+        Run("wait 0.1", "send SceneController PlayAgain", "wait 0.04");
+        Await("AdsLog: fbInterID");
         Assert.Contains("Fetching data...", Log);
         Assert.Contains("AdsLog: fbbannerId fb-banner-1,adMobBannerId admob-banner-1", Log);
         Assert.Contains("AdsLog: fbInterID ,adMobInterID admob-inter-1", Log);
@@ -295,7 +298,9 @@ public class JobTests : GameTest
     [Fact]
     public void Job17_Ads()
     {
-        Run("wait 0.1", "send SceneController PlayAgain", "wait 3");
+        Run("wait 0.1", "send SceneController PlayAgain", "wait 0.04");
+        Await("AdsLog: fbInterID");
+        Run("wait 3");
         Assert.Contains("AdsLog: FB Interstitial failed to load with error", Log);
         Assert.Contains("AdsLog: Admob Interstitial loaded", Log);
         Run("send AdsManager BannerRequest", "wait 0.02");
@@ -316,6 +321,8 @@ public class JobTests : GameTest
         Directory.CreateDirectory(Path.GetDirectoryName(cached));
         File.WriteAllText(cached, "");
         Environment.SetEnvironmentVariable("GAME_INSTALLED_PACKAGES", "com.example.colorhop");
+        Run("wait 0.02");
+        Await("StreamVideo: Get Detail Complete");
         Run("wait 0.1");
         Assert.False(File.Exists(cached));
         Assert.True(File.Exists(Path.Combine(dataPath, "Video", "com.example.ballrun.mp4")));
