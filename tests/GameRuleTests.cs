@@ -114,14 +114,16 @@ public class GameRuleTests : GameTest
     }
 
     [Fact]
-    public void Enemy_FallingWithoutHitterKillsItselfAndGoesBackToPool()
+    public void Enemy_FallingWithoutHitterKillsItselfAndGoesBackToPoolAtBaseScale()
     {
         Play();
         GameObject enemy = Used[0];
         typeof(EnemyMovement).GetField("lastHitObject", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(enemy.GetComponent<EnemyMovement>(), null);
         int count = Used.Count;
+        enemy.transform.localScale = new Vector3(1.5f, 1.5f, 1.5f);
         Place(enemy, 9, 0);
         Run("wait 1.5");
+        Assert.Equal(Vector3.one, enemy.transform.localScale);
         Assert.Contains(enemy.GetInstanceID() + " Enemy kill Itself", Log);
         Assert.Equal(count - 1, Used.Count);
         Assert.Contains(enemy, Manager.enemyPool.listEnemy);
