@@ -29,6 +29,17 @@ public class JobTests : GameTest
         }
     }
 
+    // Starts a game and puts an enemy against the player, so that the two bump.
+    GameObject Bump()
+    {
+        Play();
+        GameObject enemy = Enemies[0];
+        Player.transform.position = new Vector3(0, 0.5f, 0);
+        enemy.transform.position = new Vector3(0.9f, 0.5f, 0);
+        Run("wait 0.04");
+        return enemy;
+    }
+
     [Fact]
     public void Job01_LaunchAndDemo()
     {
@@ -101,11 +112,7 @@ public class JobTests : GameTest
     [Fact]
     public void Job05_Bump()
     {
-        Play();
-        GameObject enemy = Enemies[0];
-        Player.transform.position = new Vector3(0, 0.5f, 0);
-        enemy.transform.position = new Vector3(0.9f, 0.5f, 0);
-        Run("wait 0.04");
+        GameObject enemy = Bump();
         Assert.True(Player.GetComponent<Rigidbody>().velocity.x < 0);
         Assert.True(enemy.GetComponent<Rigidbody>().velocity.x > 0);
         Assert.Contains("Speaker: hit", Log);
@@ -115,11 +122,7 @@ public class JobTests : GameTest
     [Fact]
     public void Job06_KillAndGrow()
     {
-        Play();
-        GameObject enemy = Enemies[0];
-        Player.transform.position = new Vector3(0, 0.5f, 0);
-        enemy.transform.position = new Vector3(0.9f, 0.5f, 0);
-        Run("wait 0.04");
+        GameObject enemy = Bump();
         enemy.transform.position = new Vector3(8, 0.5f, 0);
         Run("wait 2");
         Assert.False(enemy.activeSelf);

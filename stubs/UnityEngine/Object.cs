@@ -78,7 +78,7 @@ namespace UnityEngine
 
         public static GameObject Find(string name)
         {
-            foreach (GameObject go in Engine.objects.ToArray())
+            foreach (GameObject go in Engine.objects)
                 if (go.name == name && go.activeInHierarchy)
                     return go;
             return null;

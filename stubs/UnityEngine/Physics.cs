@@ -3,6 +3,7 @@
 // once when they start, and rays hit the nearest collider.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -105,26 +106,23 @@ namespace UnityEngine
                 colliders.Remove(collider);
         }
 
-        static bool Dynamic(Collider c, out Rigidbody body)
-        {
-            body = c.GetComponent<Rigidbody>();
-            return body != null && !body.isKinematic;
-        }
-
         internal static void Step()
         {
             Collider[] active = colliders.FindAll(c => c.gameObject.activeInHierarchy).ToArray();
-            HashSet<GameObject> moved = new HashSet<GameObject>();
+            // The colliders whose body moves this step.
+            Dictionary<Collider, Rigidbody> dynamic = new Dictionary<Collider, Rigidbody>();
             foreach (Collider c in active)
-                if (Dynamic(c, out Rigidbody body) && moved.Add(c.gameObject))
-                {
-                    body.velocity += gravity * Time.fixedDeltaTime;
-                    c.transform.position += body.velocity * Time.fixedDeltaTime;
-                }
+                if (c.GetComponent<Rigidbody>() is Rigidbody body && !body.isKinematic)
+                    dynamic[c] = body;
+            foreach (Rigidbody body in dynamic.Values.Distinct())
+            {
+                body.velocity += gravity * Time.fixedDeltaTime;
+                body.transform.position += body.velocity * Time.fixedDeltaTime;
+            }
             HashSet<(int, int)> now = new HashSet<(int, int)>();
             foreach (Collider c in active)
             {
-                if (!(c is SphereCollider sphere) || !Dynamic(c, out Rigidbody body))
+                if (!(c is SphereCollider sphere) || !dynamic.TryGetValue(c, out Rigidbody body))
                     continue;
                 foreach (Collider other in active)
                 {
@@ -155,7 +153,7 @@ namespace UnityEngine
                             body.velocity -= n * into;
                         Touch(now, sphere, box, closest);
                     }
-                    else if (other is SphereCollider ball && (ball.id > sphere.id || !Dynamic(ball, out _)))
+                    else if (other is SphereCollider ball && (ball.id > sphere.id || !dynamic.ContainsKey(ball)))
                     {
                         Vector3 q = ball.transform.TransformPoint(ball.center), d = p - q;
                         float dist = d.magnitude, reach = r + ball.WorldRadius;
@@ -163,7 +161,7 @@ namespace UnityEngine
                             continue;
                         Vector3 n = dist > 1e-5f ? d / dist : new Vector3(1, 0, 0);
                         float push = Math.Max(0, reach - dist);
-                        if (Dynamic(ball, out _))
+                        if (dynamic.ContainsKey(ball))
                         {
                             sphere.transform.position += n * (push / 2);
                             ball.transform.position -= n * (push / 2);

@@ -67,7 +67,7 @@ namespace UnityEngine
         {
             get
             {
-                foreach (GameObject go in Engine.objects.ToArray())
+                foreach (GameObject go in Engine.objects)
                     if (go.tag == "MainCamera" && go.activeInHierarchy && go.GetComponent<Camera>() is Camera c && c.enabled)
                         return c;
                 return null;
