@@ -13,15 +13,15 @@ static class Game
 {
     public const string Commands = "wait SECONDS | send OBJECT METHOD [ARG] | drag X Y | back | type [TEXT] | network on|off | show | quit";
 
-    // Loads scene 0 and then scene 1 additively, as the phone starts the game.
+    // Loads scene 0 and then scene 1 additively and runs the first frame, as the phone starts the
+    // game: every Start has run before anything can be pressed.
     public static void Boot()
     {
         Engine.Reset();
         Scenes.Register();
         SceneManager.LoadScene(0);
         SceneManager.LoadScene(1, LoadSceneMode.Additive);
-        lock (Engine.Sync)
-            SceneManager.Pump();
+        Engine.Step();
     }
 
     public static bool Over
@@ -88,12 +88,14 @@ static class Game
             }
     }
 
-    // The screen: visible panels, texts, GUI labels, effects and each active ball.
+    // The screen: visible panels, texts, images, the name field, GUI labels, effects and each active ball.
     public static string Show()
     {
         List<string> lines = new List<string>();
-        List<string> panels = new List<string>(), texts = new List<string>(), effects = new List<string>();
-        Dictionary<Transform, string> names = new Dictionary<Transform, string>();
+        List<string> panels = new List<string>(), texts = new List<string>(), images = new List<string>(), effects = new List<string>();
+        List<GameObject> marks = new List<GameObject>();
+        Dictionary<Transform, string> names = new Dictionary<Transform, string>(), cooldowns = new Dictionary<Transform, string>();
+        string field = "";
         foreach (GameObject go in Engine.objects.ToArray())
         {
             if (!go.activeInHierarchy)
@@ -108,14 +110,28 @@ static class Game
                 effects.Add(go.name);
             if (go.GetComponent<Animator>() is Animator animator && animator.lastTrigger != null)
                 effects.Add(go.name + " trigger " + animator.lastTrigger);
+            if (go.GetComponent<Image>() is Image image && go.transform.parent.GetComponent<EnemyName>() == null)
+                images.Add(go.name + "=" + (image.sprite != null ? image.sprite.name : image.fillAmount.ToString("0.###", CultureInfo.InvariantCulture)));
+            if (go.GetComponent<InputField>() is InputField input)
+                field = input.text;
+            if (go.name == "Crown" || go.name == "SkillGlow" || parent == "FunnyEffect" || parent == "Coins")
+                marks.Add(go);
             if (go.GetComponent<EnemyName>() is EnemyName label && label.enemyTarget != null)
+            {
                 names[label.enemyTarget.parent] = go.transform.GetChild(0).GetComponent<Text>().text;
+                cooldowns[label.enemyTarget.parent] = go.transform.GetChild(1).GetComponent<Image>().fillAmount.ToString("0.###", CultureInfo.InvariantCulture);
+            }
             if (go.GetComponent<PlayerName>() is PlayerName playerName)
                 names[playerName.Player.transform] = go.transform.GetChild(0).GetComponent<Text>().text;
         }
+        foreach (GameObject mark in marks)
+            effects.Add(mark.name + (names.TryGetValue(mark.transform.parent.parent, out string owner) ? " on " + owner
+                : mark.transform.parent.name == "Coins" ? " at " + mark.transform.position : ""));
         lines.Add("frame " + Time.frameCount + ", time " + Time.time.ToString("0.00", CultureInfo.InvariantCulture) + " s, scenes " + SceneManager.sceneCount);
         lines.Add("ui: " + string.Join(", ", panels));
         lines.Add("texts: " + string.Join(" | ", texts));
+        lines.Add("images: " + string.Join(", ", images));
+        lines.Add("name field: " + field);
         lines.Add("gui: " + string.Join(" | ", Engine.labels));
         lines.Add("effects: " + string.Join(", ", effects));
         if (Camera.main != null)
@@ -126,7 +142,8 @@ static class Game
                 names.TryGetValue(go.transform, out string name);
                 Rigidbody body = go.GetComponent<Rigidbody>();
                 lines.Add((go.tag == "ballPlayer" ? "player " : "enemy ") + name + " at " + go.transform.position + " facing " + go.transform.forward
-                    + " moving " + body.velocity + " scale " + go.transform.localScale.x.ToString("0.00", CultureInfo.InvariantCulture));
+                    + " moving " + body.velocity + " scale " + go.transform.localScale.x.ToString("0.00", CultureInfo.InvariantCulture)
+                    + (cooldowns.TryGetValue(go.transform, out string cooldown) ? " cooldown " + cooldown : ""));
             }
         return string.Join(Environment.NewLine, lines) + Environment.NewLine;
     }

@@ -2,6 +2,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -135,6 +136,7 @@ public class JobTests : GameTest
         Assert.Equal(1.5f, Player.transform.localScale.x, 3);
         Assert.True(info.normalSpeed > 1.5f && info.atackPower > 5 && info.inertiaPower > 3);
         Assert.Contains(info.funnyEffect.transform.Cast<Transform>(), t => t.gameObject.activeSelf);
+        Assert.Matches("effects: .*FunnyEffect. on No Name.*Coin0 at", Game.Show());
         Assert.Equal(40, Camera.main.fieldOfView);
         Assert.Contains("Speaker: kill", Log);
     }
@@ -147,6 +149,7 @@ public class JobTests : GameTest
         Assert.Equal(1, Get<Image>("Fill").fillAmount);
         Assert.True(Find("SkillGlow").activeSelf);
         Assert.True(Get<Animator>("SkillButton").enabled);
+        Assert.Matches("images: Fill=1,(.|\n)*SkillGlow(.|\n)*cooldown ", Game.Show());
         Infomation info = Player.GetComponent<Infomation>();
         float speed = info.normalSpeed;
         Run("send SceneController ActiveSkill", "wait 0.02");
@@ -188,6 +191,7 @@ public class JobTests : GameTest
         Run("wait 0.04");
         Assert.True(Scene.isWin);
         Assert.True(Player.transform.GetChild(4).gameObject.activeSelf);
+        Assert.Contains("Crown", Game.Show());
         Assert.Contains("Speaker: win", Log);
         Assert.True(Find("UiGameEnd").activeSelf);
         Assert.Equal("1", Text("Top"));
@@ -239,14 +243,13 @@ public class JobTests : GameTest
     [Fact]
     public void Job12_PlayerName()
     {
-        Run("wait 0.1", "type Bob");
+        Run("type Bob", "send SceneController Play", "wait 0.1");
         Assert.Equal("Bob", PlayerPrefs.GetString("player_name"));
-        Run("send SceneController Play", "wait 0.1");
         Assert.Equal("Bob", Text("Label"));
+        Assert.Single(Regex.Matches(Log, "Click_Play"));
         Assert.True(Get<Text>("Label").transform.position.y > 0);
         Reset();
-        Run("wait 0.1");
-        Assert.Equal("Bob", Get<InputField>("InputName").text);
+        Assert.Contains("name field: Bob", Game.Show());
         Run("type");
         Assert.False(PlayerPrefs.HasKey("player_name"));
     }
@@ -265,6 +268,7 @@ public class JobTests : GameTest
         Run("send SceneController SoundController false");
         Assert.True(SceneController.isMuteSound);
         Assert.Equal("sound_off", Get<Image>("Sound").sprite.name);
+        Assert.Contains("Music=music_off, Sound=sound_off", Game.Show());
         Run("wait 1.1", "send SceneController MusicController false", "wait 0.02");
         Assert.Contains("Speaker: music unmuted", Log);
         Assert.DoesNotContain("Speaker: hit", Log);
@@ -320,12 +324,16 @@ public class JobTests : GameTest
     [Fact]
     public void Job18_Trailers()
     {
-        string cached = Path.Combine(dataPath, "Video", "com.example.colorhop.mp4");
-        Directory.CreateDirectory(Path.GetDirectoryName(cached));
+        Await("StreamVideo: Get Detail Complete");
+        Run("wait 0.1");
+        string video = Path.Combine(dataPath, "Video"), cached = Path.Combine(video, "com.example.colorhop.mp4");
+        Directory.Delete(video, true);
+        Directory.CreateDirectory(video);
         File.WriteAllText(cached, "");
         Environment.SetEnvironmentVariable("GAME_INSTALLED_PACKAGES", "com.example.colorhop");
-        Run("wait 0.02");
-        Await("StreamVideo: Get Detail Complete");
+        int from = Log.Length;
+        Reset();
+        Await("StreamVideo: Get Detail Complete", from);
         Run("wait 0.1");
         Assert.False(File.Exists(cached));
         Assert.True(File.Exists(Path.Combine(dataPath, "Video", "com.example.ballrun.mp4")));
