@@ -96,6 +96,7 @@ static class Game
         List<GameObject> marks = new List<GameObject>();
         Dictionary<Transform, string> names = new Dictionary<Transform, string>(), cooldowns = new Dictionary<Transform, string>();
         string field = "";
+        Func<Image, string> fill = image => image.fillAmount.ToString("0.###", CultureInfo.InvariantCulture);
         foreach (GameObject go in Engine.objects.ToArray())
         {
             if (!go.activeInHierarchy)
@@ -111,7 +112,7 @@ static class Game
             if (go.GetComponent<Animator>() is Animator animator && animator.lastTrigger != null)
                 effects.Add(go.name + " trigger " + animator.lastTrigger);
             if (go.GetComponent<Image>() is Image image && go.transform.parent.GetComponent<EnemyName>() == null)
-                images.Add(go.name + "=" + (image.sprite != null ? image.sprite.name : image.fillAmount.ToString("0.###", CultureInfo.InvariantCulture)));
+                images.Add(go.name + "=" + (image.sprite != null ? image.sprite.name : fill(image)));
             if (go.GetComponent<InputField>() is InputField input)
                 field = input.text;
             if (go.name == "Crown" || go.name == "SkillGlow" || parent == "FunnyEffect" || parent == "Coins")
@@ -119,7 +120,7 @@ static class Game
             if (go.GetComponent<EnemyName>() is EnemyName label && label.enemyTarget != null)
             {
                 names[label.enemyTarget.parent] = go.transform.GetChild(0).GetComponent<Text>().text;
-                cooldowns[label.enemyTarget.parent] = go.transform.GetChild(1).GetComponent<Image>().fillAmount.ToString("0.###", CultureInfo.InvariantCulture);
+                cooldowns[label.enemyTarget.parent] = fill(go.transform.GetChild(1).GetComponent<Image>());
             }
             if (go.GetComponent<PlayerName>() is PlayerName playerName)
                 names[playerName.Player.transform] = go.transform.GetChild(0).GetComponent<Text>().text;

@@ -10,7 +10,6 @@ using Xunit;
 
 public class AdRuleTests : GameTest
 {
-    int mark;
 
     public AdRuleTests() : base(null)
     {
@@ -33,15 +32,11 @@ public class AdRuleTests : GameTest
         config["ads"] = adsData.ToJson();
         config["suggest_detail"] = suggestData.ToJson();
         Run("wait 0.02");
-        mark = Log.Length;
         Directory.CreateDirectory(dataPath);
         string file = Path.Combine(dataPath, "remote-config.json");
         File.WriteAllText(file, JsonMapper.ToJson(config));
         Environment.SetEnvironmentVariable("GAME_REMOTE_CONFIG", file);
-        Environment.SetEnvironmentVariable("GAME_INSTALLED_PACKAGES", installed);
-        Reset();
-        Run("wait 0.02");
-        Await("StreamVideo: Get Detail Complete", mark);
+        Reboot(installed);
     }
 
     // The log since the last Boot.

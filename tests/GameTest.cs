@@ -16,6 +16,7 @@ using Xunit;
 public abstract class GameTest : IDisposable
 {
     protected readonly string dataPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid());
+    protected int mark;
     readonly StringWriter log = new StringWriter();
     readonly TextWriter output;
     readonly TextWriter console = Console.Out;
@@ -67,6 +68,16 @@ public abstract class GameTest : IDisposable
     {
         for (int ms = 0; ms < 10000 && Log.IndexOf(line, from, StringComparison.Ordinal) < 0; ms += 5)
             Thread.Sleep(5);
+    }
+
+    // Boots again with these apps installed and waits for the trailers' reply; mark is where its log starts.
+    protected void Reboot(string installed)
+    {
+        mark = Log.Length;
+        Environment.SetEnvironmentVariable("GAME_INSTALLED_PACKAGES", installed);
+        Reset();
+        Run("wait 0.02");
+        Await("StreamVideo: Get Detail Complete", mark);
     }
 
     protected void Run(params string[] lines)

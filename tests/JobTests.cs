@@ -330,13 +330,10 @@ public class JobTests : GameTest
         Directory.Delete(video, true);
         Directory.CreateDirectory(video);
         File.WriteAllText(cached, "");
-        Environment.SetEnvironmentVariable("GAME_INSTALLED_PACKAGES", "com.example.colorhop");
-        int from = Log.Length;
-        Reset();
-        Await("StreamVideo: Get Detail Complete", from);
+        Reboot("com.example.colorhop");
         Run("wait 0.1");
         Assert.False(File.Exists(cached));
-        Assert.True(File.Exists(Path.Combine(dataPath, "Video", "com.example.ballrun.mp4")));
+        Assert.True(File.Exists(Path.Combine(video, "com.example.ballrun.mp4")));
         Run("send StreamVideo StartingPlayVideo", "wait 0.1", "send StreamVideo PlayVideoOnReady");
         Assert.Equal("Ball Run", Text("Title"));
         Assert.Contains("Screen: trailer com.example.ballrun.mp4 playing", Log);
