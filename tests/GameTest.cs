@@ -32,8 +32,8 @@ public abstract class GameTest : IDisposable
         Environment.SetEnvironmentVariable("GAME_INSTALLED_PACKAGES", installed);
         output = TextWriter.Synchronized(log);
         Console.SetOut(output);
-        Reset();
         UnityEngine.Random.InitState(seed);
+        Reset();
     }
 
     protected void Reset()
