@@ -80,8 +80,12 @@ public class AdmobLoadAds : MonoBehaviour
     {
         string interstitialId = admob_interID;
 
-        // Each request builds a new InterstitialAd. Handlers are attached before LoadAd, so the
-        // load callbacks reach this object.
+        // Each request destroys the old InterstitialAd and builds a new one. Handlers are attached
+        // before LoadAd, so the load callbacks reach this object.
+        if (ad_interstitial != null)
+        {
+            ad_interstitial.Destroy();
+        }
         ad_interstitial = new InterstitialAd(interstitialId);
         ad_interstitial.OnAdLoaded += HandleInterstitialLoaded;
         ad_interstitial.OnAdFailedToLoad += HandleInterstitialFailedToLoad;

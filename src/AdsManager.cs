@@ -262,9 +262,8 @@ public class AdsManager : MonoBehaviour
             fetchTask = FirebaseRemoteConfig.FetchAsync(TimeSpan.FromTicks(36000000000));
         }
 
-        // ContinueWith with no scheduler runs FetchComplete on a thread-pool thread, not Unity's
-        // main thread.
-        fetchTask.ContinueWith(FetchComplete);
+        // FetchComplete runs on Unity's main thread, so the ad fields are written between frames.
+        fetchTask.ContinueWith(FetchComplete, TaskScheduler.FromCurrentSynchronizationContext());
     }
 
     void FetchComplete(Task fetchTask)

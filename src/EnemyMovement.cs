@@ -205,7 +205,7 @@ public class EnemyMovement : MonoBehaviour
 
 		if (strategy == Strategy.STRATEGY_OBJ)
 		{
-			blocked = NavMesh.Raycast(transform.position, objTarget.transform.position, out navMeshHit, NavMesh.AllAreas);
+			blocked = objTarget != null && NavMesh.Raycast(transform.position, objTarget.transform.position, out navMeshHit, NavMesh.AllAreas);
 			if (blocked && !myInfomation.isDead)
 			{
 				StartStrategyPoint();
@@ -214,7 +214,7 @@ public class EnemyMovement : MonoBehaviour
 
 			if (objTarget == null || objTarget.GetComponent<Infomation>().isDead || !objTarget.activeSelf)
 			{
-				if (objTarget.GetComponent<Infomation>().isDead || blocked)
+				if (objTarget == null || objTarget.GetComponent<Infomation>().isDead || blocked)
 				{
 					StartStrategyPoint();
 				}
@@ -285,7 +285,7 @@ public class EnemyMovement : MonoBehaviour
 			RandomStrategy();
 
 			// delay de doi strategy
-			yield return new WaitForSeconds(time);
+			yield return new WaitForSeconds(timeChangeDirecton);
 		}
 	}
 

@@ -54,6 +54,10 @@ public class FacebookLoadAds : MonoBehaviour
 
     public void FbLoadInterstitial(String fb_interID)
     {
+        if (fbInterstitialAd != null)
+        {
+            fbInterstitialAd.Dispose();
+        }
         fbInterstitialAd = new InterstitialAd(fb_interID);
         fbInterstitialAd.Register(gameObject);
 

@@ -74,8 +74,9 @@ public class StreamVideo : MonoBehaviour
         {
             fetchTask = FirebaseRemoteConfig.FetchAsync(TimeSpan.FromTicks(36000000000));
         }
-        // ContinueWith runs FetchComplete however the task ends, including faulted or canceled.
-        fetchTask.ContinueWith(FetchComplete);
+        // ContinueWith runs FetchComplete however the task ends, including faulted or canceled, on
+        // the main thread, where StartCoroutine may be called.
+        fetchTask.ContinueWith(FetchComplete, TaskScheduler.FromCurrentSynchronizationContext());
     }
     void FetchComplete(Task fetchTask)
     {
@@ -140,9 +141,16 @@ public class StreamVideo : MonoBehaviour
     {
         WWW www = new WWW(url);
         yield return www;
+        // A failed request saves nothing, so the trailer is downloaded again next time.
+        if (!string.IsNullOrEmpty(www.error))
+        {
+            www.Dispose();
+            yield break;
+        }
         // The whole response body is written in one go once the request finishes. The second
         // argument is a full file path.
         byte[] bytes = www.bytes;   // then save to disk
+        www.Dispose();
         File.WriteAllBytes(appPath, bytes);
         print("Stream Video " + appPath + " downloaded");
     }
@@ -324,9 +332,9 @@ public class StreamVideo : MonoBehaviour
     /// </summary>
     public bool IsAppInstalled(string bundleID)
     {
-        AndroidJavaClass up = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        AndroidJavaObject ca = up.GetStatic<AndroidJavaObject>("currentActivity");
-        AndroidJavaObject packageManager = ca.Call<AndroidJavaObject>("getPackageManager");
+        using AndroidJavaClass up = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        using AndroidJavaObject ca = up.GetStatic<AndroidJavaObject>("currentActivity");
+        using AndroidJavaObject packageManager = ca.Call<AndroidJavaObject>("getPackageManager");
         Debug.Log(" ********LaunchOtherApp ");
         AndroidJavaObject launchIntent = null;
         try
@@ -341,7 +349,7 @@ public class StreamVideo : MonoBehaviour
         {//app not installed
             return false;
         }
-
+        launchIntent.Dispose();
         return true;
     }
     #region event

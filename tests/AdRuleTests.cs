@@ -221,6 +221,19 @@ public class AdRuleTests : GameTest
     }
 
     [Fact]
+    public void StreamVideo_FailedDownloadIsNotCached()
+    {
+        Directory.CreateDirectory(dataPath);
+        string file = Path.Combine(dataPath, "remote-config.json");
+        File.WriteAllText(file, File.ReadAllText("host/remote-config.json").Replace("host/trailer.mp4", "host/missing.mp4"));
+        Environment.SetEnvironmentVariable("GAME_REMOTE_CONFIG", file);
+        Reboot("");
+        Run("wait 0.1");
+        Assert.Contains("WWW error", Fresh);
+        Assert.False(File.Exists(Path.Combine(dataPath, "Video", "com.example.ballrun.mp4")));
+    }
+
+    [Fact]
     public void StreamVideo_PlaysOnReadyOnlyWhenPreparedAndDrawn()
     {
         Boot("", "frequency=3,max_frequency=4");

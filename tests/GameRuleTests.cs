@@ -91,6 +91,14 @@ public class GameRuleTests : GameTest
             }
         }
         Assert.InRange(chases, 1, 39);
+
+        // A chase with no target falls back to a go-target.
+        int from = Log.Length;
+        last.objTarget = null;
+        last.strategy = EnemyMovement.Strategy.STRATEGY_OBJ;
+        Run("wait 0.02");
+        Assert.DoesNotContain("NullReferenceException", Log.Substring(from));
+        Assert.Equal(EnemyMovement.Strategy.STRATEGY_POINT, last.strategy);
     }
 
     [Fact]

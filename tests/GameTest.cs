@@ -4,7 +4,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using Firebase.RemoteConfig;
 using GoogleMobileAds.Api;
 using HedgehogTeam.EasyTouch;
@@ -63,11 +62,12 @@ public abstract class GameTest : IDisposable
         }
     }
 
-    // Gives a remote-config reply, handled on a worker thread, real time to land (up to 10 s).
+    // Runs frames until a remote-config reply, handled at the start of a frame, has logged the line
+    // (up to 50 frames; each frame first lets a fetch in flight land).
     protected void Await(string line, int from = 0)
     {
-        for (int ms = 0; ms < 10000 && Log.IndexOf(line, from, StringComparison.Ordinal) < 0; ms += 5)
-            Thread.Sleep(5);
+        for (int frames = 0; frames < 50 && Log.IndexOf(line, from, StringComparison.Ordinal) < 0; frames++)
+            Run("wait 0.02");
     }
 
     // Boots again with these apps installed and waits for the trailers' reply; mark is where its log starts.

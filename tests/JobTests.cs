@@ -104,7 +104,7 @@ public class JobTests : GameTest
             if (ai.strategy == EnemyMovement.Strategy.STRATEGY_OBJ)
                 Assert.True(ai.objTarget != ai.gameObject && ai.objTarget.GetComponent<Infomation>() != null);
             else
-                Assert.Contains(Manager.targetPoint.goTargetPos, t => (t.position - ai.path.corners[1]).magnitude < 0.5f);
+                Assert.Contains(Manager.targetPoint.goTargetPos, t => (t.position - (Vector3)Field(ai, "target")).magnitude < 0.5f);
         }
         Survive(14);
         Assert.Contains(Enemies, e => e.GetComponent<EnemyMovement>().lastTimeActiveSkill > 0);

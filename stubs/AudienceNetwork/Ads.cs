@@ -16,7 +16,7 @@ namespace AudienceNetwork
     public abstract class PlacedAd
     {
         protected readonly string placementId;
-        internal bool loaded;
+        internal bool loaded, disposed;
 
         protected PlacedAd(string placementId)
         {
@@ -27,11 +27,20 @@ namespace AudienceNetwork
         {
         }
 
+        // Releases the ad: a pending load no longer reports and it can't be shown.
+        public void Dispose()
+        {
+            disposed = true;
+            loaded = false;
+        }
+
         protected void Load(Action didLoad, Action<string> didFail)
         {
             loaded = false;
             Engine.Later(() =>
             {
+                if (disposed)
+                    return;
                 if (string.IsNullOrEmpty(placementId))
                 {
                     didFail("No fill: empty placement id");

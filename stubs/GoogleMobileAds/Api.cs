@@ -51,7 +51,7 @@ namespace GoogleMobileAds.Api
     // What the three ad formats share: the load by ad unit id and its two results.
     public abstract class LoadableAd
     {
-        internal bool loaded;
+        internal bool loaded, destroyed;
         public event EventHandler<EventArgs> OnAdLoaded;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
 
@@ -60,6 +60,8 @@ namespace GoogleMobileAds.Api
             loaded = false;
             Engine.Later(() =>
             {
+                if (destroyed)
+                    return;
                 if (string.IsNullOrEmpty(adUnitId))
                 {
                     OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = "Invalid ad unit id" });
@@ -100,6 +102,13 @@ namespace GoogleMobileAds.Api
         public void LoadAd(AdRequest request)
         {
             Load(adUnitId);
+        }
+
+        // Releases the ad: a pending load no longer reports and it can't be shown.
+        public void Destroy()
+        {
+            destroyed = true;
+            loaded = false;
         }
 
         public void Show()

@@ -67,10 +67,12 @@ namespace UnityEngine
         }
     }
 
-    // Reads an http(s) or file url into bytes when it is made.
-    public sealed class WWW
+    // Reads an http(s) or file url into bytes when it is made. error is null on success; an error
+    // status such as "404 Not Found" keeps its body in bytes.
+    public sealed class WWW : IDisposable
     {
         public readonly byte[] bytes;
+        public readonly string error;
 
         public WWW(string url)
         {
@@ -78,22 +80,39 @@ namespace UnityEngine
             {
                 if (url.StartsWith("http://") || url.StartsWith("https://"))
                     using (HttpClient client = new HttpClient())
-                        bytes = client.GetByteArrayAsync(url).Result;
+                    using (HttpResponseMessage response = client.GetAsync(url).Result)
+                    {
+                        bytes = response.Content.ReadAsByteArrayAsync().Result;
+                        if (!response.IsSuccessStatusCode)
+                            error = (int)response.StatusCode + " " + response.ReasonPhrase;
+                    }
                 else
                     bytes = File.ReadAllBytes(url.StartsWith("file://") ? url.Substring(7) : url);
             }
             catch (Exception e)
             {
-                Debug.Log("WWW error: " + e.Message);
+                error = e.Message;
                 bytes = new byte[0];
             }
+            if (error != null)
+                Debug.Log("WWW error: " + error);
+        }
+
+        // The response is already read and closed.
+        public void Dispose()
+        {
         }
     }
 
     // Only the chain that asks the package manager for an app's launch intent. A package counts as
     // installed when GAME_INSTALLED_PACKAGES (a comma list) names it.
-    public class AndroidJavaObject
+    public class AndroidJavaObject : IDisposable
     {
+        // No JNI reference is held here.
+        public void Dispose()
+        {
+        }
+
         public T GetStatic<T>(string fieldName) where T : AndroidJavaObject, new()
         {
             return new T();
