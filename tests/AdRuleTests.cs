@@ -31,10 +31,16 @@ public class AdRuleTests : GameTest
             suggestData[change.Split('=')[0]] = int.Parse(change.Split('=')[1]);
         config["ads"] = adsData.ToJson();
         config["suggest_detail"] = suggestData.ToJson();
+        BootOn(JsonMapper.ToJson(config), installed);
+    }
+
+    // Boots again on this remote config, written to the data folder.
+    void BootOn(string config, string installed)
+    {
         Run("wait 0.02");
         Directory.CreateDirectory(dataPath);
         string file = Path.Combine(dataPath, "remote-config.json");
-        File.WriteAllText(file, JsonMapper.ToJson(config));
+        File.WriteAllText(file, config);
         Environment.SetEnvironmentVariable("GAME_REMOTE_CONFIG", file);
         Reboot(installed);
     }
@@ -223,11 +229,7 @@ public class AdRuleTests : GameTest
     [Fact]
     public void StreamVideo_FailedDownloadIsNotCached()
     {
-        Directory.CreateDirectory(dataPath);
-        string file = Path.Combine(dataPath, "remote-config.json");
-        File.WriteAllText(file, File.ReadAllText("host/remote-config.json").Replace("host/trailer.mp4", "host/missing.mp4"));
-        Environment.SetEnvironmentVariable("GAME_REMOTE_CONFIG", file);
-        Reboot("");
+        BootOn(File.ReadAllText("host/remote-config.json").Replace("host/trailer.mp4", "host/missing.mp4"), "");
         Run("wait 0.1");
         Assert.Contains("WWW error", Fresh);
         Assert.False(File.Exists(Path.Combine(dataPath, "Video", "com.example.ballrun.mp4")));

@@ -284,9 +284,12 @@ namespace UnityEngine
                 Quaternion q = rotation;
                 double m02 = 2 * (q.x * q.z + q.w * q.y), m22 = 1 - 2 * (q.x * q.x + q.y * q.y), m12 = 2 * (q.y * q.z - q.w * q.x);
                 double m10 = 2 * (q.x * q.y + q.w * q.z), m11 = 1 - 2 * (q.x * q.x + q.z * q.z);
-                double[] radians = { Math.Asin(Math.Clamp(-m12, -1, 1)), Math.Atan2(m02, m22), Math.Atan2(m10, m11) };
-                float[] degrees = Array.ConvertAll(radians, r => (float)((r * 180 / Math.PI % 360 + 360) % 360));
-                return new Vector3(degrees[0], degrees[1], degrees[2]);
+                return new Vector3(Degrees(Math.Asin(Math.Clamp(-m12, -1, 1))), Degrees(Math.Atan2(m02, m22)), Degrees(Math.Atan2(m10, m11)));
+
+                static float Degrees(double radians)
+                {
+                    return (float)((radians * 180 / Math.PI % 360 + 360) % 360);
+                }
             }
         }
 
