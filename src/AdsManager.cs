@@ -257,9 +257,8 @@ public class AdsManager : MonoBehaviour
             fetchTask = FirebaseRemoteConfig.FetchAsync(TimeSpan.Zero);
         } else
         {
-            // 36000000000 ticks of 100 ns each = 3600 s, which is the one-hour minimum fetch
-            // interval.
-            fetchTask = FirebaseRemoteConfig.FetchAsync(TimeSpan.FromTicks(36000000000));
+            // One hour is the minimum fetch interval.
+            fetchTask = FirebaseRemoteConfig.FetchAsync(TimeSpan.FromTicks(TimeSpan.TicksPerHour));
         }
 
         // FetchComplete runs on Unity's main thread, so the ad fields are written between frames.

@@ -47,7 +47,7 @@ public class PlayerMovement : MonoBehaviour
     public void On_Drag(HedgehogTeam.EasyTouch.Gesture gesture)
     {
         Vector2 offsetPosition = gesture.position - gesture.startPosition;
-        float roY = Mathf.Atan2(offsetPosition.x, offsetPosition.y) * 57.29578f + Camera.main.transform.eulerAngles.y;
+        float roY = Mathf.Atan2(offsetPosition.x, offsetPosition.y) * Mathf.Rad2Deg + Camera.main.transform.eulerAngles.y;
         transform.rotation = Quaternion.Euler(Vector3.up * roY);
     }
 

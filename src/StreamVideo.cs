@@ -72,7 +72,7 @@ public class StreamVideo : MonoBehaviour
         }
         else
         {
-            fetchTask = FirebaseRemoteConfig.FetchAsync(TimeSpan.FromTicks(36000000000));
+            fetchTask = FirebaseRemoteConfig.FetchAsync(TimeSpan.FromTicks(TimeSpan.TicksPerHour));
         }
         // ContinueWith runs FetchComplete however the task ends, including faulted or canceled, on
         // the main thread, where StartCoroutine may be called.

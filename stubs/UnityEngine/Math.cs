@@ -209,6 +209,7 @@ namespace UnityEngine
     {
         public const float Infinity = float.PositiveInfinity;
         public const float Deg2Rad = (float)(Math.PI / 180);
+        public const float Rad2Deg = (float)(180 / Math.PI);
 
         public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
         public static float Clamp01(float value) { return value < 0 ? 0 : value > 1 ? 1 : value; }
