@@ -40,15 +40,13 @@ public class AdmobLoadAds : MonoBehaviour
     public void AdmobRequestBanner(String admob_bannerID, bool showBannerAtBottom)
     {
         print("AdsLog: Start admob request banner");
-        string bannerId = admob_bannerID;
-
         if (showBannerAtBottom)
         {
-            ad_bannerView = new BannerView(bannerId, AdSize.Banner, AdPosition.BottomRight);
+            ad_bannerView = new BannerView(admob_bannerID, AdSize.Banner, AdPosition.BottomRight);
         }
         else
         {
-            ad_bannerView = new BannerView(bannerId, AdSize.Banner, AdPosition.Top);
+            ad_bannerView = new BannerView(admob_bannerID, AdSize.Banner, AdPosition.Top);
         }
         // "SIMULATOR" and every listed device ID are registered as test devices for this request.
         AdRequest.Builder builder = new AdRequest.Builder().AddTestDevice("SIMULATOR");
@@ -78,15 +76,13 @@ public class AdmobLoadAds : MonoBehaviour
 
     public void AdmobRequestInterstitial(String admob_interID)
     {
-        string interstitialId = admob_interID;
-
         // Each request destroys the old InterstitialAd and builds a new one. Handlers are attached
         // before LoadAd, so the load callbacks reach this object.
         if (ad_interstitial != null)
         {
             ad_interstitial.Destroy();
         }
-        ad_interstitial = new InterstitialAd(interstitialId);
+        ad_interstitial = new InterstitialAd(admob_interID);
         ad_interstitial.OnAdLoaded += HandleInterstitialLoaded;
         ad_interstitial.OnAdFailedToLoad += HandleInterstitialFailedToLoad;
         ad_interstitial.OnAdClosed += HandleInterstitialClosed;
@@ -149,8 +145,6 @@ public class AdmobLoadAds : MonoBehaviour
             ad_rewardBasedVideo.OnAdLeavingApplication += HandleRewardBasedVideoLeftApplication;
         }
 
-        string reward_ad_unit = admob_rewardID;
-
         AdRequest.Builder builder = new AdRequest.Builder();
         foreach (string device in testDevices)
         {
@@ -158,7 +152,7 @@ public class AdmobLoadAds : MonoBehaviour
         }
         AdRequest request = builder.Build();
 
-        ad_rewardBasedVideo.LoadAd(request, reward_ad_unit);
+        ad_rewardBasedVideo.LoadAd(request, admob_rewardID);
     }
 
     public void HandleRewardBasedVideoLoaded(object sender, EventArgs args)
