@@ -35,7 +35,7 @@ static class Game
     {
         for (int frames = (int)Math.Round(seconds / Time.deltaTime); frames > 0 && !Engine.quit; frames--)
         {
-            while (FirebaseRemoteConfig.inFlight > 0 || DateTime.UtcNow - FirebaseRemoteConfig.settledAt < TimeSpan.FromMilliseconds(250))
+            while (FirebaseRemoteConfig.inFlight > 0)
                 Thread.Sleep(1);
             Engine.Step();
         }

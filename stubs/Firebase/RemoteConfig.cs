@@ -67,9 +67,8 @@ namespace Firebase.RemoteConfig
         }
 
         static State state = new State();
-        // Fetches under way, and when the last one ended; the host gives them real time to land.
+        // Fetches under way. One counts until its continuations are queued; the host lets them land.
         internal static int inFlight;
-        internal static DateTime settledAt;
 
         // A fresh install: no defaults, nothing fetched.
         internal static void Reset()
@@ -103,7 +102,8 @@ namespace Firebase.RemoteConfig
         {
             State s = state;
             System.Threading.Interlocked.Increment(ref inFlight);
-            return Task.Run(() =>
+            TaskCompletionSource done = new TaskCompletionSource();
+            Task.Run(() =>
             {
                 try
                 {
@@ -111,10 +111,12 @@ namespace Firebase.RemoteConfig
                 }
                 finally
                 {
-                    settledAt = DateTime.UtcNow;
+                    // Completing posts a continuation bound to the main thread's context there and then.
+                    done.SetResult();
                     System.Threading.Interlocked.Decrement(ref inFlight);
                 }
             });
+            return done.Task;
         }
 
         static void Fetch(State s, TimeSpan cacheExpiration)
