@@ -52,40 +52,39 @@ static class Game
             Wait(float.Parse(words[1], CultureInfo.InvariantCulture));
             return;
         }
-        lock (Engine.Sync)
-            switch (words[0])
-            {
-                case "send":
-                    GameObject target = GameObject.Find(words[1]);
-                    if (target == null)
-                        Debug.Log("No active object named " + words[1]);
-                    else
-                        target.SendMessage(words[2], words.Length > 3 ? words[3] : null);
-                    break;
-                case "drag":
-                    Vector2 centre = new Vector2(Screen.width / 2f, Screen.height / 2f);
-                    Vector2 by = new Vector2(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture));
-                    EasyTouch.Drag(new Gesture { startPosition = centre, position = new Vector2(centre.x + by.x, centre.y + by.y) });
-                    break;
-                case "back":
-                    Input.backPressed = true;
-                    break;
-                case "type":
-                    GameObject.Find("InputName").GetComponent<InputField>().text = line.Trim().Length > 4 ? line.Trim().Substring(5) : "";
-                    break;
-                case "network":
-                    Application.internetReachability = words[1] == "off" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
-                    break;
-                case "show":
-                    Console.Write(Show());
-                    break;
-                case "quit":
-                    Engine.quit = true;
-                    break;
-                default:
-                    Debug.Log("Commands: " + Commands);
-                    break;
-            }
+        switch (words[0])
+        {
+            case "send":
+                GameObject target = GameObject.Find(words[1]);
+                if (target == null)
+                    Debug.Log("No active object named " + words[1]);
+                else
+                    target.SendMessage(words[2], words.Length > 3 ? words[3] : null);
+                break;
+            case "drag":
+                Vector2 centre = new Vector2(Screen.width / 2f, Screen.height / 2f);
+                Vector2 by = new Vector2(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture));
+                EasyTouch.Drag(new Gesture { startPosition = centre, position = new Vector2(centre.x + by.x, centre.y + by.y) });
+                break;
+            case "back":
+                Input.backPressed = true;
+                break;
+            case "type":
+                GameObject.Find("InputName").GetComponent<InputField>().text = line.Trim().Length > 4 ? line.Trim().Substring(5) : "";
+                break;
+            case "network":
+                Application.internetReachability = words[1] == "off" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
+                break;
+            case "show":
+                Console.Write(Show());
+                break;
+            case "quit":
+                Engine.quit = true;
+                break;
+            default:
+                Debug.Log("Commands: " + Commands);
+                break;
+        }
     }
 
     // The screen: visible panels, texts, images, the name field, GUI labels, effects and each active ball.

@@ -92,7 +92,6 @@ namespace UnityEngine
     // String values kept in prefs.json under Application.persistentDataPath.
     public static class PlayerPrefs
     {
-        static readonly object Gate = new object();
         static string loadedFrom;
         static Dictionary<string, string> values = new Dictionary<string, string>();
 
@@ -122,32 +121,24 @@ namespace UnityEngine
 
         public static bool HasKey(string key)
         {
-            lock (Gate)
-                return Values.ContainsKey(key);
+            return Values.ContainsKey(key);
         }
 
         public static string GetString(string key)
         {
-            lock (Gate)
-                return Values.TryGetValue(key, out string value) ? value : "";
+            return Values.TryGetValue(key, out string value) ? value : "";
         }
 
         public static void SetString(string key, string value)
         {
-            lock (Gate)
-            {
-                Values[key] = value;
-                Save();
-            }
+            Values[key] = value;
+            Save();
         }
 
         public static void DeleteKey(string key)
         {
-            lock (Gate)
-            {
-                Values.Remove(key);
-                Save();
-            }
+            Values.Remove(key);
+            Save();
         }
     }
 

@@ -37,25 +37,20 @@ namespace UnityEngine.SceneManagement
 
         public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode)
         {
-            lock (queue)
-                queue.Add((sceneBuildIndex, true, mode == LoadSceneMode.Single));
+            queue.Add((sceneBuildIndex, true, mode == LoadSceneMode.Single));
         }
 
         public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex)
         {
-            lock (queue)
-                queue.Add((sceneBuildIndex, false, false));
+            queue.Add((sceneBuildIndex, false, false));
             return new AsyncOperation();
         }
 
         internal static void Pump()
         {
             (int index, bool load, bool single)[] due;
-            lock (queue)
-            {
-                due = queue.ToArray();
-                queue.Clear();
-            }
+            due = queue.ToArray();
+            queue.Clear();
             foreach ((int index, bool load, bool single) in due)
             {
                 if (!load)
